@@ -210,7 +210,7 @@ namespace ModalForms
             System.IO.Stream resource = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
             try
             {
-                iconBinary = new byte[System.Convert.ToInt32(resource.Length) + 1];
+                iconBinary = new byte[System.Convert.ToInt32(resource.Length)];
                 resource.Read(iconBinary, 0, System.Convert.ToInt32(resource.Length));
             }
             catch (Exception ex)
