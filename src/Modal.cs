@@ -144,7 +144,7 @@ namespace ModalForms
             writer.WriteLine("<script type=\"text/javascript\">");
             var modalSize = props.GetAttributeString(_Attributes_Model_Size);
             writer.WriteLine("$('#" + controlPrefix + "_openModal').on('click', function () {");
-            writer.WriteLine("var " + controlPrefix + "_html = '<span id=\"" + controlPrefix + "_modalLoad\"><h5>Loading...</h5><div class=progress><div class=\"progress - bar progress - bar - striped active\" style=\"width: 100 % \"></div></div></span>'+");
+            writer.WriteLine("var " + controlPrefix + "_html = '<span id=\"" + controlPrefix + "_modalLoad\"><h5>Loading...</h5><div class=progress><div class=\"progress-bar progress-bar-striped active\" style=\"width: 100%\"></div></div></span>'+");
             // The URL sits in an HTML attribute inside a single-quoted JavaScript string. It is
             // HTML-attribute encoded first and JavaScript encoded second, so each layer gets its
             // own escaping.
