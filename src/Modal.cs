@@ -51,7 +51,7 @@ namespace ModalForms
             WebControl output = new Label();
             output.Visible = true;
             ((Label)output).CssClass = "hidden formKey_Q" + resultQuestion;
-            ((Label)output).Text = resultValue;
+            ((Label)output).Text = resultValue.Sanitize();
             return output;
         }
 

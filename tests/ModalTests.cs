@@ -32,6 +32,9 @@ public class CloseModalTests
         var html = new StringWriter();
         _action.CustomUI(Inputs("3", "yes")).RenderControl(new HtmlTextWriter(html));
         Assert.Equal("<span class=\"hidden formKey_Q3\">yes</span>", html.ToString());
+        html = new StringWriter();
+        _action.CustomUI(Inputs("3", "<b>yes</b>")).RenderControl(new HtmlTextWriter(html));
+        Assert.Equal("<span class=\"hidden formKey_Q3\">&lt;b&gt;yes&lt;/b&gt;</span>", html.ToString());
     }
 }
 
