@@ -101,7 +101,7 @@ namespace ModalForms
         }
 
         private System.Guid _Attributes_URL= new System.Guid("{B438C2B2-5805-4FDF-A492-DADDA05A082F}");
-        private System.Guid _Attributes_Model_Size = new System.Guid("C99481FB-6217-4EEA-AC61-0CEE19611B1B");
+        private System.Guid _Attributes_Modal_Size = new System.Guid("C99481FB-6217-4EEA-AC61-0CEE19611B1B");
         private System.Guid _Attributes_Button_Text = new System.Guid("FB264EC3-1ECF-4039-9D38-08256DA8CBC9");
         private System.Guid _Attributes_Modal_Title = new System.Guid("B0660D4B-C2C2-4190-89A6-DE8FD30F13A2");
         private System.Guid _Outputs_Key = new System.Guid("A28B1DCB-8B3F-4CEB-B333-538D73806EE3");
@@ -114,7 +114,7 @@ namespace ModalForms
             RegisterCustomQuestionType(CustomQuestionTypeID(), "Open Model", new QuestionsHelper().GetIcon(iconResourceName16), new QuestionsHelper().GetIcon(iconResourceName48));
             RegisterCustomQuestionInput(_Attributes_URL, "URL to Open*", 1, true);
             RegisterCustomQuestionInput(_Attributes_Button_Text, "Button Text*", 1, true);
-            RegisterCustomQuestionInput(_Attributes_Model_Size , "Size sm|lg|xl", 1, false);
+            RegisterCustomQuestionInput(_Attributes_Modal_Size , "Size sm|lg|xl", 1, false);
             RegisterCustomQuestionInput(_Attributes_Modal_Title, "Title", 1, false);
             RegisterCustomQuestionOutput(_Outputs_Key, "Returned Value", CustomQuestionOutputType.Text);
         }
@@ -142,7 +142,7 @@ namespace ModalForms
             // that calls bootbox.
             writer.Write("<script type=\"text/javascript\" src=\"" + ContentPath + "/scripts/" + "bootbox.js\"></script>\n");
             writer.WriteLine("<script type=\"text/javascript\">");
-            var modalSize = props.GetAttributeString(_Attributes_Model_Size);
+            var modalSize = props.GetAttributeString(_Attributes_Modal_Size);
             writer.WriteLine("$('#" + controlPrefix + "_openModal').on('click', function () {");
             writer.WriteLine("var " + controlPrefix + "_html = '<span id=\"" + controlPrefix + "_modalLoad\"><h5>Loading...</h5><div class=progress><div class=\"progress-bar progress-bar-striped active\" style=\"width: 100%\"></div></div></span>'+");
             // The URL sits in an HTML attribute inside a single-quoted JavaScript string. It is
