@@ -48,10 +48,10 @@ namespace ModalForms
         {
             var resultQuestion = properties.ActionInputs.Where(i => i.ElementTypeId == _Attribute_KeyNumber).FirstOrDefault().OutputValue;
             var resultValue = properties.ActionInputs.Where(i => i.ElementTypeId == _Attribute_KeyValue).FirstOrDefault().OutputValue;
-            WebControl output = new Label();
+            Label output = new Label();
             output.Visible = true;
-            ((Label)output).CssClass = "hidden formKey_Q" + resultQuestion;
-            ((Label)output).Text = resultValue.Sanitize();
+            output.CssClass = "hidden formKey_Q" + resultQuestion;
+            output.Text = resultValue.Sanitize();
             return output;
         }
 
