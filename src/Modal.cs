@@ -59,10 +59,8 @@ namespace ModalForms
         {
             ActionResult result = new ActionResult { Result = ActionResultType.Failure };
 
-            string question = string.Empty;
-            string value = string.Empty;
-            question = properties.ActionInputs.Where(i => i.ElementTypeId == _Attribute_KeyNumber).FirstOrDefault().OutputValue;
-            value = properties.ActionInputs.Where(i => i.ElementTypeId == _Attribute_KeyValue).FirstOrDefault().OutputValue;
+            string question = properties.ActionInputs.Where(i => i.ElementTypeId == _Attribute_KeyNumber).FirstOrDefault().OutputValue;
+            string value = properties.ActionInputs.Where(i => i.ElementTypeId == _Attribute_KeyValue).FirstOrDefault().OutputValue;
 
             // Run succeeds only when both the question number and the value are non-empty.
             // Otherwise it keeps the Failure set above.
