@@ -127,10 +127,10 @@ namespace ModalForms
         public override void WriteQuestionHtml(string controlPrefix, CustomQuestionProperties props, System.IO.StreamWriter writer)
         {
             // Output some custom HTML for our control.
-            var ContentPath = ConfigurationManager.AppSettings["CQ_ContentPath"];
+            var contentPath = ConfigurationManager.AppSettings["CQ_ContentPath"];
             // Used when the CQ_ContentPath app setting is missing or empty. bootbox.js is loaded
             // from this path.
-            if (string.IsNullOrEmpty(ContentPath)) { ContentPath = "/Infiniti/Produce"; }
+            if (string.IsNullOrEmpty(contentPath)) { contentPath = "/Infiniti/Produce"; }
 
             // The id and name must end in "_key", because UpdateAttributes reads
             // form[controlPrefix + "_key"] on post back.
@@ -138,7 +138,7 @@ namespace ModalForms
             writer.WriteLine("<button type=\"button\" name=\"" + controlPrefix + "_openModal\" style=\"text-align:center;\" id=\"" + controlPrefix + "_openModal\" class=\"btn btn-primary\">" + props.GetAttributeString(_Attributes_Button_Text).Sanitize() + "</button>");
             // This script tag is written each time the question renders, before the inline script
             // that calls bootbox.
-            writer.Write("<script type=\"text/javascript\" src=\"" + ContentPath + "/scripts/" + "bootbox.js\"></script>\n");
+            writer.Write("<script type=\"text/javascript\" src=\"" + contentPath + "/scripts/" + "bootbox.js\"></script>\n");
             writer.WriteLine("<script type=\"text/javascript\">");
             var modalSize = props.GetAttributeString(_Attributes_Modal_Size);
             writer.WriteLine("$('#" + controlPrefix + "_openModal').on('click', function () {");
